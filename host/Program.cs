@@ -1,0 +1,101 @@
+// The host: plays the engine's part. Makes the Setup object with the data file named by the first
+// argument, then runs one command a line from standard input (see README).
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		var setup = new GameObject("Setup").AddComponent<Setup>();
+		setup.DataPath = args.Length > 0 ? args[0] : "host/example.json";
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+			{
+				continue;
+			}
+			Console.WriteLine("> " + line);
+			try
+			{
+				Run(words);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("Exception: " + e);
+			}
+		}
+	}
+
+	static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
+
+	static GameObject Find(string path) => Engine.Find(path) ?? throw new ArgumentException("no active object " + path);
+
+	static void Run(string[] w)
+	{
+		switch (w[0])
+		{
+			case "wait":
+				Engine.Play(Number(w[1]), true);
+				break;
+			case "click":
+				Find(w[1]).SendMessage("OnClick");
+				break;
+			case "drag":
+				Find(w[1]).SendMessage("OnDrag", new Vector2(Number(w[2]), 0f));
+				Find(w[1]).SendMessage("OnDragEnd");
+				break;
+			case "slide":
+				Find(w[1]).GetComponent<UISlider>().value = Number(w[2]);
+				break;
+			case "tilt":
+				Input.acceleration = new Vector3(Number(w[1]), Number(w[2]));
+				break;
+			case "spawn":
+				UnityEngine.Object.Instantiate(Resources.Load(w[1]));
+				break;
+			case "open":
+				WindowManager.Instance.Open(Enum.Parse<WindowManager.WindowLayer>(w[1]), w[2], null);
+				break;
+			case "close":
+				WindowManager.Instance.GetStack(Enum.Parse<WindowManager.WindowLayer>(w[1])).Peek().window.CloseWindow();
+				break;
+			case "print":
+				foreach (GameObject root in Engine.Objects.Where(go => go.transform.parent == null && go.activeSelf))
+				{
+					Print(root.transform, "");
+				}
+				break;
+			default:
+				Console.WriteLine("unknown command " + w[0]);
+				break;
+		}
+	}
+
+	static void Print(Transform t, string indent)
+	{
+		string line = indent + t.name;
+		if (t.localPosition.x != 0 || t.localPosition.y != 0)
+		{
+			line += " at " + t.localPosition;
+		}
+		foreach (Component c in t.gameObject.GetComponents<Component>())
+		{
+			line += c switch
+			{
+				UILabel label => " \"" + label.text + "\"",
+				UISprite sprite => " flip=" + sprite.flip,
+				_ => "",
+			};
+		}
+		Console.WriteLine(line);
+		foreach (Transform child in Enumerable.Range(0, t.childCount).Select(t.GetChild).Where(c => c.gameObject.activeSelf))
+		{
+			Print(child, indent + "  ");
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+/// <summary>
+/// What the game's server and data tables would send, read from the JSON data file and handed to
+/// the managers.
+/// </summary>
+public class GameData
+{
+	public static void Load(string path)
+	{
+		var options = new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
+		GameData data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(path), options);
+	}
+}

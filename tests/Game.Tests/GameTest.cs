@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game on a fresh scene as the host does, and gives the host's input.</summary>
+public abstract class GameTest
+{
+	protected static Setup StartGame(string data = "example.json")
+	{
+		Engine.Reset();
+		var setup = new GameObject("Setup").AddComponent<Setup>();
+		setup.DataPath = Path.Combine(AppContext.BaseDirectory, data);
+		Engine.Play(1f);
+		return setup;
+	}
+
+	protected static GameObject Find(string path) => Engine.Find(path);
+
+	protected static void Click(string path) => Engine.Find(path).SendMessage("OnClick");
+
+	protected static T Top<T>(WindowManager.WindowLayer layer) where T : Window => (T)WindowManager.Instance.GetStack(layer).Peek().window;
+}
