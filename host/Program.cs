@@ -1,6 +1,7 @@
 // The host: plays the engine's part. Makes the Setup object with the data file named by the first
 // argument, then runs one command a line from standard input (see README).
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -64,6 +65,10 @@ static class Program
 			case "close":
 				WindowManager.Instance.GetStack(Enum.Parse<WindowManager.WindowLayer>(w[1])).Peek().window.CloseWindow();
 				break;
+			case "loading":
+				bool hasData = w.Length > 2 && (w[2] == "true" || w[2] == "false");
+				LoadingScreenManager.Instance.Show(w[1], hasData ? w[2] == "true" : null, w.Skip(hasData ? 3 : 2).Select((path, i) => LoadingEvent(path, i + 1)).ToArray());
+				break;
 			case "print":
 				foreach (GameObject root in Engine.Objects.Where(go => go.transform.parent == null && go.activeSelf))
 				{
@@ -74,6 +79,15 @@ static class Program
 				Console.WriteLine("unknown command " + w[0]);
 				break;
 		}
+	}
+
+	/// <summary>One loading event: the n-th path of a loading command is loaded after n seconds.</summary>
+	static IEnumerator LoadingEvent(string path, int seconds)
+	{
+		yield return new WaitForSeconds(seconds);
+		ResourceRequest request = Resources.LoadAsync(path);
+		yield return request;
+		Console.WriteLine("Loaded " + path + (request.asset == null ? " (missing)" : ""));
 	}
 
 	static void Print(Transform t, string indent)

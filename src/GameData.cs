@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -8,9 +9,14 @@ using System.Text.Json.Serialization;
 /// </summary>
 public class GameData
 {
+	public List<string> tips = new List<string>();
+	public List<RaceDB.RaceData> races = new List<RaceDB.RaceData>();
+
 	public static void Load(string path)
 	{
 		var options = new JsonSerializerOptions { IncludeFields = true, Converters = { new JsonStringEnumConverter() } };
 		GameData data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(path), options);
+		LoadingTipDB.TipIds = data.tips;
+		RaceDB.Races = data.races;
 	}
 }

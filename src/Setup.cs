@@ -2,8 +2,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The start: Awake makes the managers, Start loads the data file named by DataPath and opens the
-/// main menu.
+/// The start: Awake makes the managers; Start shows the boot loading screen while the data file
+/// named by DataPath loads, then opens the main menu.
 /// </summary>
 public class Setup : MonoBehaviour
 {
@@ -17,12 +17,19 @@ public class Setup : MonoBehaviour
 	{
 		Instance = this;
 		gameObject.AddComponent<WindowManager>();
+		gameObject.AddComponent<LoadingScreenManager>();
+		gameObject.AddComponent<TexturePoolManager>();
 	}
 
 	IEnumerator Start()
 	{
-		GameData.Load(DataPath);
-		yield return null;
+		yield return LoadingScreenManager.Instance.Show("BootLoading_Context", null, LoadData());
 		WindowManager.Instance.Open(FastWindowLayer.Screen, "MainMenu_Screen", null);
+	}
+
+	IEnumerator LoadData()
+	{
+		GameData.Load(DataPath);
+		yield break;
 	}
 }

@@ -50,6 +50,14 @@ namespace EB
 		public static T[] GetEnumValues<T>() => (T[])Enum.GetValues(typeof(T));
 	}
 
+	public static class UIUtils
+	{
+		public static void SetLabelContents(GameObject go, string name, string text)
+		{
+			Util.FindComponent<UILabel>(go, name).text = text;
+		}
+	}
+
 	public static class SafeAction
 	{
 		/// <summary>The wrapped call does nothing once its owner is destroyed.</summary>

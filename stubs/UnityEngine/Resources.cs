@@ -39,6 +39,15 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object => Load(path) as T;
 
+		public static void UnloadAsset(Object asset)
+		{
+			asset.destroyed = true;
+			foreach (string path in cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToArray())
+			{
+				cache.Remove(path);
+			}
+		}
+
 		public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path) };
 
 		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type) };

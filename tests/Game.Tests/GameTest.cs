@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -8,13 +9,25 @@ using Xunit;
 /// <summary>Starts the game on a fresh scene as the host does, and gives the host's input.</summary>
 public abstract class GameTest
 {
+	protected static StringWriter Log;
+
 	protected static Setup StartGame(string data = "example.json")
 	{
+		Console.SetOut(Log = new StringWriter());
 		Engine.Reset();
 		var setup = new GameObject("Setup").AddComponent<Setup>();
 		setup.DataPath = Path.Combine(AppContext.BaseDirectory, data);
 		Engine.Play(1f);
 		return setup;
+	}
+
+	/// <summary>A loading event that ends once the condition holds.</summary>
+	protected static IEnumerator Until(Func<bool> done)
+	{
+		while (!done())
+		{
+			yield return null;
+		}
 	}
 
 	protected static GameObject Find(string path) => Engine.Find(path);
