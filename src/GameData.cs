@@ -11,6 +11,9 @@ public class GameData
 {
 	public List<string> tips = new List<string>();
 	public List<RaceDB.RaceData> races = new List<RaceDB.RaceData>();
+	public Profile profile = new Profile();
+	public OwnedCarsManager garage = new OwnedCarsManager();
+	public List<CarDB.CarMetaData> cars = new List<CarDB.CarMetaData>();
 
 	public static void Load(string path)
 	{
@@ -18,5 +21,8 @@ public class GameData
 		GameData data = JsonSerializer.Deserialize<GameData>(File.ReadAllText(path), options);
 		LoadingTipDB.TipIds = data.tips;
 		RaceDB.Races = data.races;
+		Profile.Instance = data.profile;
+		OwnedCarsManager.Instance = data.garage;
+		CarDB.Cars = data.cars;
 	}
 }

@@ -87,6 +87,11 @@ public class WindowManager : MonoBehaviour
 		}
 	}
 
+	public void ShowError(string message)
+	{
+		Generic_Popup.Open("ID_UI_ERROR_TITLE", message, false, new[] { "ID_UI_COMMON_OK" }, null);
+	}
+
 	/// <summary>The top window of the highest layer that has one.</summary>
 	public Window TopWindow()
 	{

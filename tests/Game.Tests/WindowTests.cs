@@ -26,18 +26,18 @@ public class WindowTests : GameTest
 		StartGame();
 		var menu = Top<FastWindow>(FastWindowLayer.Screen);
 		Assert.Equal("MainMenu_Screen", menu.windowInfo.name);
-		Transform skyline = Find("Skyline").transform, garage = Find("Garage").transform;
+		Transform skyline = Find("Skyline").transform, showroom = Find("Showroom").transform;
 
 		Input.acceleration = new Vector3(0.5f, 0f);
 		Engine.Frame();
 		Assert.True(skyline.localPosition.x > 0f);
-		Assert.True(garage.localPosition.x > skyline.localPosition.x);
+		Assert.True(showroom.localPosition.x > skyline.localPosition.x);
 
 		menu.CloseWindow();
 		Input.acceleration = new Vector3(0f, 1f);
 		Engine.Frame();
-		Assert.Equal(0f, garage.localPosition.x);
-		Assert.Equal(0f, garage.localPosition.y);
+		Assert.Equal(0f, showroom.localPosition.x);
+		Assert.Equal(0f, showroom.localPosition.y);
 		Assert.True(menu == null);
 		Input.acceleration = Vector3.zero;
 	}
