@@ -69,6 +69,9 @@ static class Program
 				bool hasData = w.Length > 2 && (w[2] == "true" || w[2] == "false");
 				LoadingScreenManager.Instance.Show(w[1], hasData ? w[2] == "true" : null, w.Skip(hasData ? 3 : 2).Select((path, i) => LoadingEvent(path, i + 1)).ToArray());
 				break;
+			case "sequence":
+				EB.Sequence.Runtime.Action.Run(w[1], w[2], w.Skip(3).Select(v => v.Split('=')).ToDictionary(v => v[0], v => (object)Find(v[1])));
+				break;
 			case "print":
 				foreach (GameObject root in Engine.Objects.Where(go => go.transform.parent == null && go.activeSelf))
 				{
@@ -103,6 +106,7 @@ static class Program
 			{
 				UILabel label => " \"" + label.text + "\"",
 				UISprite sprite => " flip=" + sprite.flip,
+				ParticleSystem particles => " emission=" + (particles.enableEmission ? "on" : "off"),
 				_ => "",
 			};
 		}

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The garage scene: shows the active car, from its prefab Cars/&lt;carId&gt;, under the PlayerCar
-/// holder, and tells the windows when a new car has replaced the old one.
+/// holder, readies its cinematic controller, and tells the windows when a new car has replaced the
+/// old one.
 /// </summary>
 public class Garage : MonoBehaviour
 {
@@ -31,12 +32,21 @@ public class Garage : MonoBehaviour
 			EB.Debug.LogError("Garage > No car prefab for " + carId);
 			yield break;
 		}
-		Destroy(_car);
+		if (_car != null)
+		{
+			_car.SetActive(false);
+			Destroy(_car);
+		}
 		if (_holder == null)
 		{
 			_holder = new GameObject("PlayerCar");
 		}
 		_car = NGUITools.AddChild(_holder, (GameObject)request.asset);
+		CinematicCarController controller = _car.GetComponent<CinematicCarController>();
+		if (controller != null)
+		{
+			yield return controller.StartCoroutine(controller.Initialize(false));
+		}
 		WindowManager.Instance.BroadcastToWindows("GarageRespawnCarComplete");
 	}
 }
