@@ -102,10 +102,16 @@ static class Program
 		}
 		foreach (Component c in t.gameObject.GetComponents<Component>())
 		{
+			if (c is UIWidget widget && !widget.color.Equals(Color.white))
+			{
+				line += " color=" + widget.color;
+			}
 			line += c switch
 			{
 				UILabel label => " \"" + label.text + "\"",
 				UISprite sprite => " flip=" + sprite.flip,
+				UITextureRef image => " texture=" + image.mainTexture?.name,
+				MeshRenderer renderer => " texture=" + renderer.sharedMaterial?.mainTexture?.name,
 				ParticleSystem particles => " emission=" + (particles.enableEmission ? "on" : "off"),
 				_ => "",
 			};

@@ -1,9 +1,14 @@
 using UnityEngine;
 
-/// <summary>Lays out its active child widgets in a row, left to right, on Start and on Reposition.</summary>
-public class AlignUIElements : MonoBehaviour
+/// <summary>
+/// Lays out its active child widgets in a row, left to right, on Start and on Reposition; it is
+/// ready once it has laid out.
+/// </summary>
+public class AlignUIElements : MonoBehaviour, UIDependency
 {
 	public float spacing;
+
+	public bool IsReady { get; private set; }
 
 	void Start()
 	{
@@ -23,5 +28,6 @@ public class AlignUIElements : MonoBehaviour
 				x += widget.width + spacing;
 			}
 		}
+		IsReady = true;
 	}
 }

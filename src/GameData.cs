@@ -14,6 +14,8 @@ public class GameData
 	public Profile profile = new Profile();
 	public OwnedCarsManager garage = new OwnedCarsManager();
 	public List<CarDB.CarMetaData> cars = new List<CarDB.CarMetaData>();
+	public List<MOTDData> motds = new List<MOTDData>();
+	public Tuning tuning = new Tuning();
 
 	public static void Load(string path)
 	{
@@ -24,5 +26,7 @@ public class GameData
 		Profile.Instance = data.profile;
 		OwnedCarsManager.Instance = data.garage;
 		CarDB.Cars = data.cars;
+		MOTDStateManager.Instance = new MOTDStateManager { MOTDs = data.motds };
+		Tuning.Instance = data.tuning;
 	}
 }

@@ -100,13 +100,14 @@ public class MOTDBillboard : MonoBehaviour
 			// the wait.
 			mNextTimedUpdate = Tuning.Instance.BillboardMOTDUpdateFrequencyInSeconds;
 			
+			// Waits first: Start has already loaded the first image.
+			yield return new WaitForSeconds(mNextTimedUpdate);
+			
 			//Check to see whether we're at the corresponding screen or not
 			if(IsScreenActive("MainMenu_Screen"))
 			{
 				LoadNewTexture();
 			}
-			
-			yield return new WaitForSeconds(mNextTimedUpdate);
 		}
 	}
 	

@@ -291,8 +291,9 @@ public class MotdWidget : MonoBehaviour
 		mMOTDs.Remove(mMOTDData);
 		mUserClicked = false;
 		// Sets the frame counter one short of the interval, so the next Update does the expiry
-		// check straight away. The index is left unchanged, so the message after the removed one
-		// follows.
+		// check straight away. The index steps back one, so the advance at that check lands on
+		// the message after the removed one.
+		--mMotdIndex;
 		mFrameIndex = mCheckTimerExpiryInterval - 1;
 
 		SetupScrollDots();

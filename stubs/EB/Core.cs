@@ -56,6 +56,36 @@ namespace EB
 		{
 			Util.FindComponent<UILabel>(go, name).text = text;
 		}
+
+		/// <summary>The UI dependencies on the component's object and below.</summary>
+		public static List<UIDependency> GetUIDependencies(UnityEngine.Component component)
+		{
+			return component.gameObject.GetComponentsInChildren<UIDependency>(true).ToList();
+		}
+
+		/// <summary>Calls back once every dependency is ready.</summary>
+		public static void WaitForUIDependencies(Action callback, List<UIDependency> dependencies)
+		{
+			Coroutines.Run(WaitForDependencies(callback, dependencies));
+		}
+
+		static IEnumerator WaitForDependencies(Action callback, List<UIDependency> dependencies)
+		{
+			while (!dependencies.All(d => d.IsReady))
+			{
+				yield return null;
+			}
+			callback();
+		}
+
+		/// <summary>Tints the widgets on the object and below; with a name, only those so named.</summary>
+		public static void ApplyTints(GameObject go, string widgetName, Color color)
+		{
+			foreach (UIWidget widget in go.GetComponentsInChildren<UIWidget>(true).Where(w => string.IsNullOrEmpty(widgetName) || w.name == widgetName))
+			{
+				widget.color = color;
+			}
+		}
 	}
 
 	public static class SafeAction
@@ -113,18 +143,12 @@ namespace EB
 		public static string Format(string id, params object[] args) => string.Format(GetString(id), args);
 	}
 
+	/// <summary>Every asset is at hand here, so a load calls back at once.</summary>
 	public static class Assets
 	{
 		public static void LoadAsync(string path, Type type, Action<UnityEngine.Object> callback, bool background)
 		{
-			Coroutines.Run(Load(path, type, callback));
-		}
-
-		static IEnumerator Load(string path, Type type, Action<UnityEngine.Object> callback)
-		{
-			ResourceRequest request = Resources.LoadAsync(path, type);
-			yield return request;
-			callback(request.asset);
+			callback(Resources.Load(path, type));
 		}
 	}
 }

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>A touch target whose clicks and drags reach the listeners of its EventListener.</summary>
+public class BasicInputHandler : MonoBehaviour
+{
+	public UIEventListener EventListener => UIEventListener.Get(gameObject);
+}
+
+/// <summary>A button: a click calls onClick.</summary>
+public class SharedComponentButtonInputHandler : MonoBehaviour
+{
+	public EB.Action<GameObject> onClick;
+
+	void OnClick()
+	{
+		onClick?.Invoke(gameObject);
+	}
+}
