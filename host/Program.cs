@@ -112,6 +112,7 @@ static class Program
 				UISprite sprite => " flip=" + sprite.flip,
 				UITextureRef image => " texture=" + image.mainTexture?.name,
 				MeshRenderer renderer => " texture=" + renderer.sharedMaterial?.mainTexture?.name,
+				UISlider slider => " value=" + slider.value.ToString(CultureInfo.InvariantCulture),
 				ParticleSystem particles => " emission=" + (particles.enableEmission ? "on" : "off"),
 				_ => "",
 			};

@@ -16,6 +16,7 @@ public class GameData
 	public List<CarDB.CarMetaData> cars = new List<CarDB.CarMetaData>();
 	public List<MOTDData> motds = new List<MOTDData>();
 	public Tuning tuning = new Tuning();
+	public EB.Sparx.Account account = new EB.Sparx.Account();
 
 	public static void Load(string path)
 	{
@@ -28,5 +29,6 @@ public class GameData
 		CarDB.Cars = data.cars;
 		MOTDStateManager.Instance = new MOTDStateManager { MOTDs = data.motds };
 		Tuning.Instance = data.tuning;
+		EB.Sparx.Hub.Instance = new EB.Sparx.Hub(data.account);
 	}
 }

@@ -6,10 +6,15 @@ public class BasicInputHandler : MonoBehaviour
 	public UIEventListener EventListener => UIEventListener.Get(gameObject);
 }
 
-/// <summary>A button: a click calls onClick.</summary>
+/// <summary>A button with a label: a click calls onClick.</summary>
 public class SharedComponentButtonInputHandler : MonoBehaviour
 {
 	public EB.Action<GameObject> onClick;
+
+	public void SetLabelContents(string id)
+	{
+		EB.Util.FindComponent<UILabel>(gameObject).text = EB.Localizer.GetString(id);
+	}
 
 	void OnClick()
 	{
