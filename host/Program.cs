@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Linq;
+using PerformanceUpgrades;
 using UnityEngine;
 
 static class Program
@@ -68,6 +69,12 @@ static class Program
 			case "loading":
 				bool hasData = w.Length > 2 && (w[2] == "true" || w[2] == "false");
 				LoadingScreenManager.Instance.Show(w[1], hasData ? w[2] == "true" : null, w.Skip(hasData ? 3 : 2).Select((path, i) => LoadingEvent(path, i + 1)).ToArray());
+				break;
+			case "upgrade":
+				var category = Enum.Parse<PerformanceUpgradeManager.UPGRADE_CATEGORY>(w[2]);
+				CarUpgradeState state = PerformanceUpgradeManager.Instance.GetCarUpgradeState(w[1]);
+				var initInfo = new PerformanceUpgradePurchase_Overlay.InitInfoData { windowXPosition = Number(w[3]), upgradeCategory = category, carUpgradeState = state, upgradePartData = state.GetUpgradeData(category) };
+				WindowManager.Instance.Open(FastWindowLayer.Popup, "PerformanceUpgradePurchase_Overlay", new WindowManager.WindowInitInfo { data = initInfo });
 				break;
 			case "sequence":
 				EB.Sequence.Runtime.Action.Run(w[1], w[2], w.Skip(3).Select(v => v.Split('=')).ToDictionary(v => v[0], v => (object)Find(v[1])));

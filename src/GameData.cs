@@ -16,6 +16,7 @@ public class GameData
 	public List<CarDB.CarMetaData> cars = new List<CarDB.CarMetaData>();
 	public List<MOTDData> motds = new List<MOTDData>();
 	public Tuning tuning = new Tuning();
+	public List<PerformanceUpgrades.CarUpgradeState> upgrades = new List<PerformanceUpgrades.CarUpgradeState>();
 	public EB.Sparx.Account account = new EB.Sparx.Account();
 
 	public static void Load(string path)
@@ -29,6 +30,7 @@ public class GameData
 		CarDB.Cars = data.cars;
 		MOTDStateManager.Instance = new MOTDStateManager { MOTDs = data.motds };
 		Tuning.Instance = data.tuning;
+		PerformanceUpgrades.PerformanceUpgradeManager.Instance = new PerformanceUpgrades.PerformanceUpgradeManager { Cars = data.upgrades };
 		EB.Sparx.Hub.Instance = new EB.Sparx.Hub(data.account);
 	}
 }

@@ -364,9 +364,9 @@ namespace PerformanceUpgrades {
 				if(newActiveIButtonSharedComponent != null) {
 					newActiveIButtonSharedComponent.onClick += HandleInfoButtonInput;
 				}
-				// The info button lives on the main state object but is hidden while the INFO sub
-				// state is showing.
-				activeInfoButtonInstance.SetActive(!(newSubState == PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.INFO));
+				// The info button lives on the main state object and stays shown in INFO, so that a
+				// second press leads back out of it.
+				activeInfoButtonInstance.SetActive(true);
 			}
 		}
 
@@ -495,9 +495,33 @@ namespace PerformanceUpgrades {
 
 		#region Purchase Functionality
 		private void PurchaseUpgradeImmediate(PerformanceUpgradeManager.UPGRADE_CATEGORY category) {
+			PurchaseUpgrade(category, PerformanceUpgradeManager.PURCHASE_TYPE.HARD);
 		}
 
 		private void PurchaseUpgrade(PerformanceUpgradeManager.UPGRADE_CATEGORY category, bool authoriseHardCurrencyReplacement) {
+			PurchaseUpgrade(category, authoriseHardCurrencyReplacement ?
+				PerformanceUpgradeManager.PURCHASE_TYPE.SOFT_WITH_HARD_TOP_UP :
+				PerformanceUpgradeManager.PURCHASE_TYPE.SOFT);
+		}
+
+		// A part or stage purchase by the current main state; failures reach OnUpgradeTransactionComplete.
+		private void PurchaseUpgrade(PerformanceUpgradeManager.UPGRADE_CATEGORY category, PerformanceUpgradeManager.PURCHASE_TYPE purchaseType) {
+			string carId = initInfoData.upgradePartData.CarId;
+			EB.Action<string, CarUpgradeTransaction> onComplete = BlockingUiAction.Wrap(this, FastBlockerFlag.ServerTransaction,
+				delegate(string error, CarUpgradeTransaction transaction) {
+					if(!string.IsNullOrEmpty(error)) {
+						WindowManager.Instance.ShowError(error);
+						CloseWindow();
+					}
+				});
+			switch(overlayMainState) {
+				case InfoOverlayMainState.PART_UPGRADE:
+					PerformanceUpgradeManager.Instance.PurchasePartUpgrade(carId, category, purchaseType, false, false, onComplete);
+					break;
+				case InfoOverlayMainState.STAGE_UPGRADE:
+					PerformanceUpgradeManager.Instance.PurchaseStageUpgrade(carId, category, purchaseType, false, false, onComplete);
+					break;
+			}
 		}
 
 		private void GetDataForCompleteAndPurchaseUpgrade() {
@@ -613,7 +637,7 @@ namespace PerformanceUpgrades {
 			windowInitInfo.sourceName = this.windowInfo.name;
 			windowInitInfo.data = initInfo;
 			
-			// When the popup window is opened, its callback closes this overlay.
+			// When the popup window closes, its callback closes this overlay.
 			WindowManager.Instance.Open(FastWindowLayer.Popup, "Generic_Popup", windowInitInfo,
 			delegate(WindowManager.WindowInfo obj ) {
 					CloseWindow();
