@@ -5,7 +5,6 @@ namespace EB
 	{
 		public int Value;
 
-		public static implicit operator SafeInt(int value) => new SafeInt { Value = value };
 		public static explicit operator int(SafeInt value) => value.Value;
 	}
 }

@@ -39,8 +39,6 @@ namespace UnityEngine
 		{
 			Engine.routines.RemoveAll(r => r.owner == this);
 		}
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public sealed class Coroutine

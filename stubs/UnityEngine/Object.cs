@@ -108,8 +108,6 @@ namespace UnityEngine
 			}
 			return value;
 		}
-
-		public override string ToString() => name;
 	}
 
 	public sealed class GameObject : Object
@@ -130,7 +128,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform => (Transform)components[0];
-		public GameObject gameObject => this;
 		public bool activeSelf => activeSelfFlag;
 		public bool activeInHierarchy => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

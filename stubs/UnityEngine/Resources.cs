@@ -37,8 +37,6 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type type) => type.IsInstanceOfType(Load(path)) ? Load(path) : null;
 
-		public static T Load<T>(string path) where T : Object => Load(path) as T;
-
 		public static void UnloadAsset(Object asset)
 		{
 			asset.destroyed = true;
@@ -145,6 +143,5 @@ namespace UnityEngine
 	public sealed class ResourceRequest
 	{
 		public Object asset;
-		public bool isDone => true;
 	}
 }
