@@ -60,14 +60,14 @@ public class TexturePoolManager : MonoBehaviour
 		pooled.callbacks = null;
 	}
 
-	/// <summary>One user less; a user that is gone is taken first.</summary>
-	public void ReleaseTexture(string path)
+	/// <summary>One user less: the owner given, else a user that is gone, else the last.</summary>
+	public void ReleaseTexture(string path, Object owner = null)
 	{
 		if (!_pool.TryGetValue(path, out PooledTexture pooled) || pooled.users.Count == 0)
 		{
 			return;
 		}
-		pooled.users.Remove(pooled.users.FirstOrDefault(u => !u) ?? pooled.users.Last());
+		pooled.users.Remove(owner ?? pooled.users.FirstOrDefault(u => !u) ?? pooled.users.Last());
 		if (pooled.users.Count == 0)
 		{
 			_pool.Remove(path);

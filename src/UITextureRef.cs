@@ -40,7 +40,7 @@ public class UITextureRef : UIWidget
 	{
 		if (!string.IsNullOrEmpty(_path))
 		{
-			TexturePoolManager.Instance.ReleaseTexture(_path);
+			TexturePoolManager.Instance.ReleaseTexture(_path, this);
 		}
 		mainTexture = null;
 		MissingTextureLoaded = false;
