@@ -7,7 +7,7 @@ public enum FastBlockerFlag
 	ServerTransaction,
 }
 
-/// <summary>Keeps the reasons the UI is busy; input waits while any is set.</summary>
+/// <summary>Keeps the reasons the UI is busy, one entry a reason added.</summary>
 public class BusyBlockerManager
 {
 	public static BusyBlockerManager Instance = new BusyBlockerManager();
