@@ -28,7 +28,7 @@ static class Program
 			}
 			catch (Exception e)
 			{
-				Console.WriteLine("Exception: " + e);
+				Console.WriteLine(e is ArgumentException ? e.Message : "Exception: " + e);
 			}
 		}
 	}
