@@ -16,9 +16,8 @@ namespace UI
 		}
 
 		UITextureRef _background;
-		bool _ready;
 
-		public bool ReadyToShow => _ready;
+		public bool ReadyToShow => _background.mainTexture != null;
 
 		public void Init(float width, float height, int index, bool first, string description)
 		{
@@ -33,7 +32,6 @@ namespace UI
 			_background.height = (int)height;
 			transform.localPosition = new Vector3(0f, -index * height, 0f);
 			EB.UIUtils.SetLabelContents(gameObject, "Description", description);
-			_background.onReadyCallback = () => _ready = true;
 			_background.baseTexturePath = "UI/Textures/Locations/" + location;
 		}
 
