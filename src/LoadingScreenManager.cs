@@ -54,6 +54,7 @@ public class LoadingScreenManager : MonoBehaviour
 		{
 			yield return null;
 		}
+		yield return null; // the screen gets to see the finished load before it is hidden
 		context.Hide(true);
 		while (!context.ReadyToRemove)
 		{

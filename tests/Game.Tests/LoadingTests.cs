@@ -101,6 +101,14 @@ public class LoadingTests : GameTest
 		Assert.Contains("'OnTrackLoadingComplete' fired on TrackLoading_Context", Log.ToString());
 		Assert.Null(Find("TrackLoading_Context"));
 		Assert.True(widgets.All(w => w == null));
+
+		// With fewer events than locations, the last ones show when loading ends, before the outro hides them.
+		Manager.Show("TrackLoading_Context", null, Until(() => completed > 3), Until(() => completed > 4));
+		Engine.Play(0.2f);
+		widgets = Find("LocationWidgetHolder").GetComponentsInChildren<Location_Widget>(true);
+		completed = 5;
+		Engine.Play(0.3f);
+		Assert.Equal(new[] { true, false, false }, widgets.Select(Visible));
 	}
 
 	[Fact]
