@@ -693,6 +693,9 @@ namespace PerformanceUpgrades {
 
 		private void HandleInsufficientHardCurrency() {
 			CurrencyUIUtils.ShowInsufficientHardCurrencyPopup(EB.SafeAction.Wrap<bool>(this, delegate (bool openStore) {
+				if(openStore) {
+					EB.Sparx.Hub.Instance.URLManager.HandleUrl("/gacha/store");
+				}
 			}));
 		}
 

@@ -81,6 +81,8 @@ public class UpgradeTests : GameTest
 		Click("Button0");
 		Assert.Equal("You need more gold. Visit the store?", Find("Generic_Popup/Body").GetComponent<UILabel>().text);
 		Assert.Equal(1, Part("muscle_gt", Category.NITRO).CurrentProgress);
+		Click("Button0");
+		Assert.Contains("URLManager: opening /gacha/store", Log.ToString());
 	}
 
 	[Fact]
