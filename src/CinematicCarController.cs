@@ -26,8 +26,8 @@ public class CinematicCarController : MonoBehaviour
 			if (_forceBurnoutSmokeOn != value)
 			{
 				_forceBurnoutSmokeOn = value;
-				// Needs InitializeBurnoutParticles to have filled both lists first; before that
-				// the indexing throws.
+				// Before InitializeBurnoutParticles fills the lists, or without a Model, they are
+				// empty and nothing is toggled; the end of that setup applies the flag.
 				ToggleEnableParticleEmission(_BurnoutSmokeParticles[(int)SMOKE_PARTICLE.FRONT], _forceBurnoutSmokeOn);
 				ToggleEnableParticleEmission(_BurnoutSmokeParticles[(int)SMOKE_PARTICLE.REAR], _forceBurnoutSmokeOn);
 			}	
@@ -39,11 +39,10 @@ public class CinematicCarController : MonoBehaviour
 	CarEngine			_carEngine;
 	bool				_initialized;
 	bool				_isAI;
-	List<List<ParticleSystem>> _BurnoutSmokeParticles = new List<List<ParticleSystem>>();
+	List<List<ParticleSystem>> _BurnoutSmokeParticles = new List<List<ParticleSystem>> { new List<ParticleSystem>(), new List<ParticleSystem>() };
 
 	/// <summary>
-	/// With stripExtras the car gets no smoke lists at all, so ForceBurnoutSmokeOn would then index
-	/// an empty list.
+	/// With stripExtras the car's smoke lists stay empty, so ForceBurnoutSmokeOn toggles nothing.
 	/// </summary>
 	public IEnumerator Initialize(bool stripExtras)
 	{
@@ -101,9 +100,9 @@ public class CinematicCarController : MonoBehaviour
 				break;
 		}
 
-		// Smoke starts off; only ForceBurnoutSmokeOn turns it on.
-		ToggleEnableParticleEmission(_BurnoutSmokeParticles[(int)SMOKE_PARTICLE.FRONT], false);
-		ToggleEnableParticleEmission(_BurnoutSmokeParticles[(int)SMOKE_PARTICLE.REAR], false);
+		// Smoke starts off unless ForceBurnoutSmokeOn was set while the particles loaded.
+		ToggleEnableParticleEmission(_BurnoutSmokeParticles[(int)SMOKE_PARTICLE.FRONT], _forceBurnoutSmokeOn);
+		ToggleEnableParticleEmission(_BurnoutSmokeParticles[(int)SMOKE_PARTICLE.REAR], _forceBurnoutSmokeOn);
 	}
 
 	private IEnumerator InitializeBurnoutParticles(SMOKE_PARTICLE smokeParticle)

@@ -58,7 +58,7 @@ public class CinematicCarTests : GameTest
 	}
 
 	[Fact]
-	public void UnsetCarVariablesAreSkipped()
+	public void UnsetCarVariablesAndACarWithoutAModelAreSkipped()
 	{
 		GameObject car = SpawnCar("rally_evo");
 		Sequence("SequenceAction_ToggleBraking", "TurnBrakingAudioOff", "_AiCar", null);
@@ -66,5 +66,12 @@ public class CinematicCarTests : GameTest
 		Sequence("SequenceAction_ToggleBurnoutSmoke", "SmokeOn", "Unbound", null);
 		Assert.Empty(Smoking(car));
 		Assert.Contains("Sequence trigger 'Out' fired", Log.ToString());
+
+		EB.Util.GetObjectExactMatch((GameObject)Resources.Load("Cars/muscle_gt"), "Model").name = "Body";
+		Profile.Instance.SetActiveCarId("muscle_gt");
+		Engine.Play(0.2f);
+		car = Find("PlayerCar/muscle_gt");
+		Sequence("SequenceAction_ToggleBurnoutSmoke", "SmokeOn", "CarGameObject", car);
+		Assert.Empty(car.GetComponentsInChildren<ParticleSystem>());
 	}
 }
