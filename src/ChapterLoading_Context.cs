@@ -9,7 +9,7 @@ using System.Collections.Generic;
 public class ChapterLoading_Context : LoadingScreen_Context
 {
 	/// <summary>
-	/// Instantiated anew under LocationWidgetHolder on every Show.
+	/// Instantiated anew under LocationWidgetHolder on every Show, replacing the previous one.
 	/// </summary>
 	public GameObject LocationWidgetPrefab;
 	
@@ -65,7 +65,11 @@ public class ChapterLoading_Context : LoadingScreen_Context
 		//Hide tip label
 		NGUITools.SetActive(_tipLabel.gameObject, false);
 		
-		//Instantiate and initialize location
+		//Instantiate and initialize location, in place of one that a hide without destroy left
+		if(_locationWidget != null)
+		{
+			Object.Destroy(_locationWidget.gameObject);
+		}
 		GameObject locationGO = NGUITools.AddChild(_locationWidgetHolder, LocationWidgetPrefab);
 		_locationWidget = locationGO.GetComponent<Location_Widget>();
 		_locationWidget.Init(manualWidth, 0, 0, true, GetLocationText());

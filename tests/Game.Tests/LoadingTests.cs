@@ -62,6 +62,11 @@ public class LoadingTests : GameTest
 		Engine.Play(0.2f);
 		Assert.Equal("Harbour Night Run", Find("Location_Widget/Visible/Description").GetComponent<UILabel>().text);
 		Assert.Null(Find("ChapterLoading_Context/Label_Tip"));
+		var chapter = Find("ChapterLoading_Context").GetComponent<ChapterLoading_Context>();
+		chapter.Hide(false);
+		chapter.Show();
+		Engine.Play(0.2f);
+		Assert.Single(Find("LocationWidgetHolder").GetComponentsInChildren<Location_Widget>(true));
 
 		done = true;
 		Engine.Play(0.2f);
