@@ -181,9 +181,12 @@ public class Options_Screen : Window
                 usernameString = EB.Localizer.GetString("ID_UI_OPTIONS_GUEST");
             }
 
-            // This overwrites the email or guest text chosen above, so the label always shows the
-            // auth Name, formatted through ID_UI_OPTIONS_CURRENT_NAME.
-            usernameString = EB.Sparx.Hub.Instance.LoginManager.AuthData.Name;
+            // The auth Name, when set, takes the place of the email or guest text chosen above; the
+            // result is formatted through ID_UI_OPTIONS_CURRENT_NAME.
+            if (!string.IsNullOrEmpty(EB.Sparx.Hub.Instance.LoginManager.AuthData.Name))
+            {
+                usernameString = EB.Sparx.Hub.Instance.LoginManager.AuthData.Name;
+            }
             usernameString = EB.Localizer.Format("ID_UI_OPTIONS_CURRENT_NAME", usernameString);
         }
 
@@ -226,10 +229,9 @@ public class Options_Screen : Window
                     var box = EB.Util.FindComponent<BoxCollider>(_lb);
                     if (box != null)
                     {
-                        // This runs on every refresh while signed in, and each run adds another
-                        // listener with "+=". HandleDelayedOperation's _leavingApp flag lets only
-                        // the first of the stacked calls through in each 200 ms window.
-                        UIEventListener.Get(box.gameObject).onClick += (GameObject go) =>
+                        // This runs on every refresh while signed in; assigning with "=" replaces
+                        // the listener instead of stacking another each time.
+                        UIEventListener.Get(box.gameObject).onClick = (GameObject go) =>
                         {
                             HandleDelayedOperation(EB.SafeAction.Wrap(this, () => {
                                 platform.ShowLeaderboardUI();
@@ -246,7 +248,7 @@ public class Options_Screen : Window
                     var box = EB.Util.FindComponent<BoxCollider>(_achiv);
                     if (box != null)
                     {
-                        UIEventListener.Get(box.gameObject).onClick += (GameObject go) =>
+                        UIEventListener.Get(box.gameObject).onClick = (GameObject go) =>
                         {
                             HandleDelayedOperation(EB.SafeAction.Wrap(this, () => {
                                 platform.ShowAchievementsUI();
@@ -295,8 +297,13 @@ public class Options_Screen : Window
     //-------------------------------------------------------------------------
     void HelpHandler()
     {
-        // The error argument is not checked, and url is passed to OpenURL exactly as it arrives.
+        // On an error there is no address to open.
         EB.Sparx.Hub.Instance.GetManager<LoginManager>().GetSupportUrl((err, url) => {
+            if (err != null)
+            {
+                EB.Debug.LogError("HelpHandler: no support url: " + err);
+                return;
+            }
             Application.OpenURL(url);
         });
     } //HelpHandler()
@@ -319,8 +326,7 @@ public class Options_Screen : Window
     private bool _leavingApp = false;
     /// <summary>
     /// Runs the action after a 200 ms delay and drops any request made while one is pending. This
-    /// collapses double taps, and the stacked listeners from SetPlatformButtons, into a single
-    /// call.
+    /// collapses double taps into a single call.
     /// </summary>
     private void HandleDelayedOperation(EB.Action action)
     {

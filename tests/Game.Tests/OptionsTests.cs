@@ -60,6 +60,8 @@ public class OptionsTests : GameTest
 	{
 		OpenOptions();
 		Engine.Play(0.2f);
+		Assert.Single(UIEventListener.Get(Find("GooglePlay_Leaderboard")).onClick.GetInvocationList());
+		Assert.Single(UIEventListener.Get(Find("GooglePlay_Achivements")).onClick.GetInvocationList());
 		Click("GooglePlay_Leaderboard");
 		Click("GooglePlay_Leaderboard");
 		Click("GooglePlay_Achivements");
