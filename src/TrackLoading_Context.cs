@@ -176,8 +176,8 @@ public class TrackLoading_Context : LoadingScreen_Context
 			//Calculate our load progress
 			if(LoadingScreenManager.Instance.TotalLoadingEvents > 0)
 			{
-				// Without loading events progress stays 0, so only the first location (threshold
-				// 0) shows unless MaxTimeBetweenLocations is 0 or less.
+				// Without loading events progress stays 0, so after the first location (threshold
+				// 0) the others show as MaxTimeBetweenLocations runs out.
 				loadProgress = (float)LoadingScreenManager.Instance.TotalCompletedLoadingEvents / LoadingScreenManager.Instance.TotalLoadingEvents;
 			}
 			
@@ -186,7 +186,7 @@ public class TrackLoading_Context : LoadingScreen_Context
 			{
 				//And if our load progress has passed our threshold
 				//or time threshold has passed,
-				if(loadProgress >= loadProgressThreshhold || MaxTimeBetweenLocations <= 0f)
+				if(loadProgress >= loadProgressThreshhold || deltaTime <= 0f)
 				{
 					//Show location,
 					_locations[currentLocationIndex].Show();
