@@ -11,13 +11,13 @@ public abstract class GameTest
 {
 	protected static StringWriter Log;
 
-	protected static Setup StartGame(string data = "example.json")
+	protected static Setup StartGame(string data = "example.json", float seconds = 1f)
 	{
 		Console.SetOut(Log = new StringWriter());
 		Engine.Reset();
 		var setup = new GameObject("Setup").AddComponent<Setup>();
 		setup.DataPath = Path.Combine(AppContext.BaseDirectory, data);
-		Engine.Play(1f);
+		Engine.Play(seconds);
 		return setup;
 	}
 

@@ -12,9 +12,7 @@ public class LoadingTests : GameTest
 	[Fact]
 	public void BootScreenShowsWhileDataLoadsThenMainMenuOpens()
 	{
-		Engine.Reset();
-		var setup = new GameObject("Setup").AddComponent<Setup>();
-		setup.DataPath = System.IO.Path.Combine(System.AppContext.BaseDirectory, "example.json");
+		Setup setup = StartGame(seconds: 0f);
 		Engine.Frame();
 		Assert.NotNull(Find("BootLoading_Context/SplashImage"));
 		Assert.NotNull(Find("BootLoading_Context/LogoImage"));
