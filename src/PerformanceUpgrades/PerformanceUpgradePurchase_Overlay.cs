@@ -5,7 +5,7 @@ namespace PerformanceUpgrades {
 
 	public class PerformanceUpgradePurchase_Overlay : Window {
 
-		public PerformanceUpgradePurchase_Overlay.InitInfoData initInfoData;
+		public InitInfoData initInfoData;
 
 		private GameObject container;
 		private EBGWidgetContainer mainWidgetContainer;
@@ -39,16 +39,16 @@ namespace PerformanceUpgrades {
 		public Color InsufficientCurrencyColor = Color.red;
 
 
-		private PerformanceUpgradePurchase_Overlay.InfoOverlayMainState overlayMainState;
-		private PerformanceUpgradePurchase_Overlay.InfoOverlaySubState overlaySubState;
+		private InfoOverlayMainState overlayMainState;
+		private InfoOverlaySubState overlaySubState;
 
-		private PerformanceUpgradePurchase_Overlay.InfoOverlaySubState storedOverlaySubState;
+		private InfoOverlaySubState storedOverlaySubState;
 
 		private int lastUpgradeUpdateTime;
 
 		private int bestCategoryIconHeight;
 
-		public void Reinitialize(PerformanceUpgradePurchase_Overlay.InitInfoData newInitInfoData) {
+		public void Reinitialize(InitInfoData newInitInfoData) {
 
 			initInfoData = newInitInfoData;
 
@@ -60,27 +60,27 @@ namespace PerformanceUpgrades {
 			mainContainerPos.x = xPos;
 			container.transform.position = mainContainerPos;
 
-			int currentProgress = (int)initInfoData.upgradePartData.CurrentProgress;
-			int maxProgress = (int)initInfoData.upgradePartData.MaxProgress;
+			int currentProgress = initInfoData.upgradePartData.CurrentProgress;
+			int maxProgress = initInfoData.upgradePartData.MaxProgress;
 
-			PerformanceUpgradePurchase_Overlay.InfoOverlayMainState newMainState =
-				PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.COMPLETE;
-			PerformanceUpgradePurchase_Overlay.InfoOverlaySubState newSubState =
-				PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.NOT_STARTED;
+			InfoOverlayMainState newMainState =
+				InfoOverlayMainState.COMPLETE;
+			InfoOverlaySubState newSubState =
+				InfoOverlaySubState.NOT_STARTED;
 
 			// Picks the main state from the part data. With progress 3 of 5 it is PART_UPGRADE.
 			// With progress 5 of 5 at stage 1 of 3 it is STAGE_UPGRADE. With progress 5 of 5 at
 			// stage 3 of 3 it is COMPLETE. The sub state always starts at NOT_STARTED, so any INFO
 			// or IN_PROGRESS view is dropped on every reinitialize.
 			if(currentProgress == maxProgress &&
-				(int)initInfoData.upgradePartData.CurrentStage >= (int)initInfoData.upgradePartData.MaxStage ) {
-				newMainState = PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.COMPLETE;
-				newSubState = PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.NOT_STARTED;
+				initInfoData.upgradePartData.CurrentStage >= initInfoData.upgradePartData.MaxStage ) {
+				newMainState = InfoOverlayMainState.COMPLETE;
+				newSubState = InfoOverlaySubState.NOT_STARTED;
 			} else {
-				newSubState = PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.NOT_STARTED;
+				newSubState = InfoOverlaySubState.NOT_STARTED;
 				newMainState = (currentProgress == maxProgress ?
-					PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.STAGE_UPGRADE :
-					PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.PART_UPGRADE);
+					InfoOverlayMainState.STAGE_UPGRADE :
+					InfoOverlayMainState.PART_UPGRADE);
 			}
 
 				// The state must be switched before ForceFullUpdate and ConstrainToScreen. Those
@@ -114,8 +114,8 @@ namespace PerformanceUpgrades {
 			statesContainer = EB.Util.GetObjectExactMatch(container, "States");
 			// Turn on all the main states and their sub states
 
-			PerformanceUpgradePurchase_Overlay.InfoOverlayMainState[] mainStates = EB.Util.GetEnumValues<PerformanceUpgradePurchase_Overlay.InfoOverlayMainState>();
-			PerformanceUpgradePurchase_Overlay.InfoOverlaySubState[] subStates = EB.Util.GetEnumValues<PerformanceUpgradePurchase_Overlay.InfoOverlaySubState>();
+			InfoOverlayMainState[] mainStates = EB.Util.GetEnumValues<InfoOverlayMainState>();
+			InfoOverlaySubState[] subStates = EB.Util.GetEnumValues<InfoOverlaySubState>();
 
 			// Switches every main state and sub state object on. SetCurrentOverlayState then
 			// starts from a known all-on set and switches off all but the chosen pair.
@@ -147,7 +147,7 @@ namespace PerformanceUpgrades {
 
 			statesContainer = EB.Util.GetObjectExactMatch(container, "States");
 
-			UISprite categoryArrows = EB.Util.GetObjectExactMatch(container, "BestCategoryIcon").GetComponent<UISprite>() as UISprite;
+			UISprite categoryArrows = EB.Util.GetObjectExactMatch(container, "BestCategoryIcon").GetComponent<UISprite>();
 			int categoryIconHeight = categoryArrows.height;
 
 
@@ -155,14 +155,14 @@ namespace PerformanceUpgrades {
 			if(windowInfo.initData == null) {
 				EB.Debug.LogError("PerformanceUpgradePurchase_Overlay is missing initialization data.");
 			} else {
-				PerformanceUpgradePurchase_Overlay.InitInfoData newInitInfoData =
-					(PerformanceUpgradePurchase_Overlay.InitInfoData)windowInfo.initData.data;
+				InitInfoData newInitInfoData =
+					(InitInfoData)windowInfo.initData.data;
 				Reinitialize(newInitInfoData);
 			}
 
 
 			GameObject closeOverlayIcon = EB.Util.GetObjectExactMatch(gameObject, "OverlayCloseButton");
-			GameObject closeOverlayButton = (EB.Util.FindComponent<BoxCollider>(closeOverlayIcon).gameObject) as GameObject;
+			GameObject closeOverlayButton = EB.Util.FindComponent<BoxCollider>(closeOverlayIcon).gameObject;
 
 			UIEventListener.Get(closeOverlayButton).onClick = delegate (GameObject gameObj) {
 				CloseWindow();
@@ -203,10 +203,10 @@ namespace PerformanceUpgrades {
 				switch(transaction.FailReason) {
 					case CarUpgradeTransaction.TransactionFailureReason.INSUFFICIENT_UPGRADE_POINTS:
 						// Data is either / or
-						bool isMissingSC = (int)initInfoData.upgradePartData.SoftCurrencyCost > Profile.Instance.SoftCurrency;
-						bool isMissingUP = (int)initInfoData.upgradePartData.UpgradePointCost > Profile.Instance.UpgradePoints;
+						bool isMissingSC = initInfoData.upgradePartData.SoftCurrencyCost > Profile.Instance.SoftCurrency;
+						bool isMissingUP = initInfoData.upgradePartData.UpgradePointCost > Profile.Instance.UpgradePoints;
 						// Handle insufficient SC / UP
-						HandleInsufficientNonHardCurrency((int)transaction.HCReplacement, isMissingSC, isMissingUP);
+						HandleInsufficientNonHardCurrency(transaction.HCReplacement, isMissingSC, isMissingUP);
 					break;
 				case CarUpgradeTransaction.TransactionFailureReason.INSUFFICIENT_HARD_CURRENCY:
 						// Handle insufficient HC
@@ -229,8 +229,8 @@ namespace PerformanceUpgrades {
 				}
 			}
 		}
-		private void SetCurrentOverlayState(PerformanceUpgradePurchase_Overlay.InfoOverlayMainState newMainState,
-			PerformanceUpgradePurchase_Overlay.InfoOverlaySubState newSubState) {
+		private void SetCurrentOverlayState(InfoOverlayMainState newMainState,
+			InfoOverlaySubState newSubState) {
 
 			overlayMainState = newMainState;
 			overlaySubState = newSubState;
@@ -374,7 +374,7 @@ namespace PerformanceUpgrades {
 			EB.SafeInt cost, int currencyAvailable) {
 
 			GameObject textGameObject = EB.Util.GetObjectExactMatch(costContainer, labelName);
-			UILabel label = EB.Util.FindComponent<UILabel>(textGameObject) as UILabel;
+			UILabel label = EB.Util.FindComponent<UILabel>(textGameObject);
 			if(label != null) {
 				label.text = cost.Value.ToString();
 				// A cost equal to the available amount counts as affordable and uses the
@@ -384,13 +384,13 @@ namespace PerformanceUpgrades {
 		}
 
 		private void HandleInfoButtonInput(GameObject go) {
-			PerformanceUpgradePurchase_Overlay.InfoOverlaySubState newSubState;
-			if(overlaySubState != PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.INFO) {
+			InfoOverlaySubState newSubState;
+			if(overlaySubState != InfoOverlaySubState.INFO) {
 				// Remembers the sub state that was showing before INFO, so pressing info again
 				// returns to it instead of resetting to NOT_STARTED.
 				storedOverlaySubState = overlaySubState;
 
-				newSubState = PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.INFO;
+				newSubState = InfoOverlaySubState.INFO;
 			} else {
 				// Leaving INFO restores the sub state saved when INFO was entered.
 				newSubState = storedOverlaySubState;
@@ -406,13 +406,13 @@ namespace PerformanceUpgrades {
 			PerformanceUpgradeManager.UPGRADE_CATEGORY category = initInfoData.upgradePartData.Category;
 
 			switch(overlayMainState) {
-				case PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.PART_UPGRADE:
-				case PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.STAGE_UPGRADE:
+				case InfoOverlayMainState.PART_UPGRADE:
+				case InfoOverlayMainState.STAGE_UPGRADE:
 					switch(overlaySubState) {
-						case PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.NOT_STARTED:
+						case InfoOverlaySubState.NOT_STARTED:
 							PurchaseUpgrade(category, false);
 							break;
-						case PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.IN_PROGRESS:
+						case InfoOverlaySubState.IN_PROGRESS:
 							HurryUpgrade();
 							break;
 					}
@@ -440,13 +440,13 @@ namespace PerformanceUpgrades {
 			PerformanceUpgradeManager.UPGRADE_CATEGORY category = initInfoData.upgradePartData.Category;
 
 			switch(overlayMainState) {
-				case PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.PART_UPGRADE:
-				case PerformanceUpgradePurchase_Overlay.InfoOverlayMainState.STAGE_UPGRADE:
+				case InfoOverlayMainState.PART_UPGRADE:
+				case InfoOverlayMainState.STAGE_UPGRADE:
 					switch(overlaySubState) {
-						case PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.NOT_STARTED:
+						case InfoOverlaySubState.NOT_STARTED:
 							PurchaseUpgradeImmediate(category);
 							break;
-						case PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.IN_PROGRESS:
+						case InfoOverlaySubState.IN_PROGRESS:
 							HurryUpgrade();
 							break;
 					}
@@ -460,7 +460,7 @@ namespace PerformanceUpgrades {
 		private void Update() {
 
 			// The remaining time is refreshed every frame only while an upgrade is in progress.
-			if(overlaySubState == PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.IN_PROGRESS) {
+			if(overlaySubState == InfoOverlaySubState.IN_PROGRESS) {
 				UpdateTimeRemaining();
 			}
 		}
@@ -558,7 +558,7 @@ namespace PerformanceUpgrades {
 						WindowManager.Instance.ShowError(err);
 						CloseWindow();
 					} else {
-						int hcReplaced = (int)transaction.HCReplacement;
+						int hcReplaced = transaction.HCReplacement;
 					}
 				}));
 			}
@@ -654,7 +654,7 @@ namespace PerformanceUpgrades {
 				// The purchase is retried only when the player agrees and no upgrade is already in
 				// progress. This retry passes both flags as false.
 				if(authoriseHCPurchase &&
-					overlaySubState != PerformanceUpgradePurchase_Overlay.InfoOverlaySubState.IN_PROGRESS) {
+					overlaySubState != InfoOverlaySubState.IN_PROGRESS) {
 					// COMPLETE matches no case, so agreeing does nothing in that state.
 					switch(overlayMainState) {
 						case InfoOverlayMainState.PART_UPGRADE:
