@@ -164,7 +164,7 @@ public class CinematicCarController : MonoBehaviour
 		ParticleSystem newParentParticle;
 		// Assumes the prefab root has a ParticleSystem and the locator exists; otherwise this
 		// throws.
-		newParentParticle = (Instantiate(particleGO, locator.transform.position, locator.transform.rotation) as GameObject).GetComponent<ParticleSystem>();
+		newParentParticle = Instantiate(particleGO, locator.transform.position, locator.transform.rotation).GetComponent<ParticleSystem>();
 		
 		// Change transform parent
 		newParentParticle.transform.parent = locator.transform;

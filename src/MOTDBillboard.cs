@@ -167,7 +167,7 @@ public class MOTDBillboard : MonoBehaviour
 		//Show proper label
 		if(_motdLabel != null)
 		{
-			_motdLabel.text = (mMOTDs[mMotdIndex].mShortDescription);
+			_motdLabel.text = mMOTDs[mMotdIndex].mShortDescription;
 		}
 
 		
@@ -191,8 +191,7 @@ public class MOTDBillboard : MonoBehaviour
 				}
 				
 				//Create instance
-				Object labelInstanceAsObject = GameObject.Instantiate(assetGameObject) as GameObject;
-				GameObject label = labelInstanceAsObject != null ? (GameObject)labelInstanceAsObject : null;
+				GameObject label = GameObject.Instantiate(assetGameObject);
 				
 				//Make our newly created label a child of the Billboard so it moves with the Billboard
 				if(label != null)

@@ -210,7 +210,6 @@ public class MotdWidget : MonoBehaviour
 		if(_scrollDotPrefab != null && dotParent != null)
 		{
 			// Kill old dots
-			GameObject tempObj;
 			foreach(GameObject dot in _scrollDots){
 				Destroy(dot);
 			}
@@ -220,13 +219,12 @@ public class MotdWidget : MonoBehaviour
 			float startingX = ((mMOTDs.Count - 1) * _scrollDotOffset) / 2.0f;
 			for(int i = 0; i < mMOTDs.Count; i++)
 			{
-				tempObj = (GameObject)Instantiate(_scrollDotPrefab);
-				tempObj.transform.parent = dotParent.transform;
-				Vector3 localPosition = new Vector3(_scrollDotOffset * i - startingX, 0.0f, 0.0f);
-				tempObj.transform.localPosition = localPosition;
-				tempObj.transform.localScale = Vector3.one;
-				tempObj.name = "ScrollDot" + i;
-				_scrollDots.Add(tempObj);
+				GameObject scrollDot = Instantiate(_scrollDotPrefab);
+				scrollDot.transform.parent = dotParent.transform;
+				scrollDot.transform.localPosition = new Vector3(_scrollDotOffset * i - startingX, 0.0f, 0.0f);
+				scrollDot.transform.localScale = Vector3.one;
+				scrollDot.name = "ScrollDot" + i;
+				_scrollDots.Add(scrollDot);
 			}
 		}
 	}

@@ -81,7 +81,7 @@ public static class NGUITools
 {
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		var go = (GameObject)Object.Instantiate(prefab);
+		var go = Object.Instantiate(prefab);
 		go.transform.SetParent(parent.transform, false);
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;

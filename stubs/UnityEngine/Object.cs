@@ -32,11 +32,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static Object Instantiate(Object original) => Instantiate(original, null);
+		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate(original, null);
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			return Instantiate(original, go => { go.transform.position = position; go.transform.rotation = rotation; });
+			return (T)Instantiate(original, go => { go.transform.position = position; go.transform.rotation = rotation; });
 		}
 
 		static Object Instantiate(Object original, System.Action<GameObject> place)
