@@ -13,9 +13,9 @@ public class Options_Screen : Window
 {
 
     GameObject  	musicSlider;
-    UISlider 		ms;
+    UISlider 		musicUISlider;
     GameObject 		SFXSlider;
-    UISlider 		ss;
+    UISlider 		SFXUISlider;
 
     //-------------------------------------------------------------------------
     protected override void SetupWindow()
@@ -108,17 +108,18 @@ public class Options_Screen : Window
         //Setup Slider
         WindowRefresh();
         // WindowRefresh runs before the sliders are looked up, so the slider handlers can fire
-        // from the UI and find ms or ss still null; they check for that and return.
+        // from the UI and find musicUISlider or SFXUISlider still null; they check for that and
+        // return.
         musicSlider = EB.Util.GetObjectExactMatch(gameObject, "MusicSlider");
-        ms = EB.Util.FindComponent<UISlider>(musicSlider);
+        musicUISlider = EB.Util.FindComponent<UISlider>(musicSlider);
 
         SFXSlider = EB.Util.GetObjectExactMatch(gameObject, "SFXSlider");
-        ss = EB.Util.FindComponent<UISlider>(SFXSlider);
+        SFXUISlider = EB.Util.FindComponent<UISlider>(SFXSlider);
 
         // The sliders start from the stored levels, then the change handlers write those same
         // values back, so AudioControl and the slider positions agree from the first frame.
-        ms.value = AudioControl.MusicLevel;
-        ss.value = AudioControl.SFXLevel;
+        musicUISlider.value = AudioControl.MusicLevel;
+        SFXUISlider.value = AudioControl.SFXLevel;
         OnMusicSliderChange();
         OnSFXSliderChange();
 
@@ -149,10 +150,10 @@ public class Options_Screen : Window
     //-------------------------------------------------------------------------
     void SetupLoginButton()
     {
-        var object_LoginButton = EB.Util.GetObjectExactMatch(gameObject, "LoginButton");
+        var loginButton = EB.Util.GetObjectExactMatch(gameObject, "LoginButton");
 
-        var buttonHandler = EB.Util.FindComponent<SharedComponentButtonInputHandler>(object_LoginButton);
-        var box = EB.Util.FindComponent<BoxCollider>(object_LoginButton);
+        var buttonHandler = EB.Util.FindComponent<SharedComponentButtonInputHandler>(loginButton);
+        var box = EB.Util.FindComponent<BoxCollider>(loginButton);
 
         if (box != null)
         {
@@ -197,23 +198,20 @@ public class Options_Screen : Window
     //-------------------------------------------------------------------------
     void SetPlatformButtons()
     {
-        PlatformManagerAbstract platform = null;
-        string platformName = string.Empty;
-
         // Only the Google Play manager is checked; platformName has to match the child object
         // names, such as "GooglePlay_Leaderboard".
-        platform = EB.Sparx.Hub.Instance.GooglePlayGamesManager;
-        platformName = "GooglePlay";
+        PlatformManagerAbstract platform = EB.Sparx.Hub.Instance.GooglePlayGamesManager;
+        string platformName = "GooglePlay";
 
         var platformObj = EB.Util.GetObjectExactMatch(gameObject, platformName);
-        var platformAs = EB.Util.GetObjectExactMatch(gameObject, "PlayingAsLabel");
+        var playingAsLabel = EB.Util.GetObjectExactMatch(gameObject, "PlayingAsLabel");
         // A null manager counts as not signed in, which hides both the platform group and the
         // "playing as" label.
         bool platformLoggedIn = (platform != null && platform.IsLoggedIn);
 
-        if (platformAs != null)
+        if (playingAsLabel != null)
         {
-            platformAs.SetActive(platformLoggedIn);
+            playingAsLabel.SetActive(platformLoggedIn);
         }
 
         if (platformObj != null)
@@ -221,12 +219,12 @@ public class Options_Screen : Window
             platformObj.SetActive(platformLoggedIn);
             if (platformLoggedIn)
             {
-                var _lb = EB.Util.GetObjectExactMatch(gameObject, platformName + "_Leaderboard");
-                if (_lb != null)
+                var leaderboardButton = EB.Util.GetObjectExactMatch(gameObject, platformName + "_Leaderboard");
+                if (leaderboardButton != null)
                 {
-                    _lb.SetActive(true);
+                    leaderboardButton.SetActive(true);
 
-                    var box = EB.Util.FindComponent<BoxCollider>(_lb);
+                    var box = EB.Util.FindComponent<BoxCollider>(leaderboardButton);
                     if (box != null)
                     {
                         // This runs on every refresh while signed in; assigning with "=" replaces
@@ -240,12 +238,12 @@ public class Options_Screen : Window
                     }
                 }
 
-                var _achiv = EB.Util.GetObjectExactMatch(gameObject, platformName + "_Achivements");
-                if (_achiv != null)
+                var achievementsButton = EB.Util.GetObjectExactMatch(gameObject, platformName + "_Achivements");
+                if (achievementsButton != null)
                 {
-                    _achiv.SetActive(true);
+                    achievementsButton.SetActive(true);
 
-                    var box = EB.Util.FindComponent<BoxCollider>(_achiv);
+                    var box = EB.Util.FindComponent<BoxCollider>(achievementsButton);
                     if (box != null)
                     {
                         UIEventListener.Get(box.gameObject).onClick = (GameObject go) =>
@@ -311,15 +309,15 @@ public class Options_Screen : Window
     //-------------------------------------------------------------------------
     public void OnMusicSliderChange()
     {
-        if (ms == null) { return; }
-        AudioControl.MusicLevel = ms.value;
+        if (musicUISlider == null) { return; }
+        AudioControl.MusicLevel = musicUISlider.value;
     } //OnMusicSliderChange()
 
     //-------------------------------------------------------------------------
     public void OnSFXSliderChange()
     {
-        if (ss == null) { return; }
-        AudioControl.SFXLevel = ss.value;
+        if (SFXUISlider == null) { return; }
+        AudioControl.SFXLevel = SFXUISlider.value;
     } //OnSFXSliderChange()
 
     //-------------------------------------------------------------------------
