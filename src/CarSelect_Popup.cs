@@ -450,9 +450,9 @@ public class CarSelect_Popup : Window
         manSprite.flip=  _sortDirection < 0 ? UISprite.Flip.Nothing : UISprite.Flip.Horizontally;
 
         var perfGO = EB.Util.GetObjectExactMatch(infoObj, "SortArrowPerformance");
-        manSprite = EB.Util.FindComponent<UISprite>(perfGO);
+        var perfSprite = EB.Util.FindComponent<UISprite>(perfGO);
 
-        manSprite.flip = _sortDirection < 0 ? UISprite.Flip.Nothing : UISprite.Flip.Horizontally;
+        perfSprite.flip = _sortDirection < 0 ? UISprite.Flip.Nothing : UISprite.Flip.Horizontally;
 
         perfGO.SetActive(_sortType == SortType.Performance);
 
@@ -461,10 +461,10 @@ public class CarSelect_Popup : Window
         var tabObj = EB.Util.GetObjectExactMatch(this.gameObject, "Tab");
         EB.UIUtils.SetLabelContents(tabObj, "CarCountLabel", EB.Localizer.Format("ID_UI_CAR_SLOT_COUNT", OwnedCarsManager.Instance.OwnedCars.Count, OwnedCarsManager.Instance.MaxOwnedCars));
 
-        bool isFullUntilAdjusted = OwnedCarsManager.Instance.IsFull();
+        bool isGarageFull = OwnedCarsManager.Instance.IsFull();
 
         var fullObj = EB.Util.GetObjectExactMatch(this.gameObject, "GarageFullContainer");
-        fullObj.SetActive(isFullUntilAdjusted);
+        fullObj.SetActive(isGarageFull);
 
         // This blocks input while the labels realign. CompleteInfoSetup removes the blocker after
         // its last frame.
