@@ -154,14 +154,14 @@ public class TrackLoading_Context : LoadingScreen_Context
 		//Track which location we're currently showing
 		int currentLocationIndex = 0;
 		
-		//How long to show certain text if minTimeBetween is set
-		float deltaTime = MaxTimeBetweenLocations;
+		//How long until the next location may show, whatever the load progress
+		float timeUntilNextLocation = MaxTimeBetweenLocations;
 		
 		//How much progress we've loaded in
 		float loadProgress = 0f;
 		
 		//What our load threshold is for increasing location
-		float loadProgressThreshhold = (float)currentLocationIndex / _locations.Count;
+		float loadProgressThreshold = (float)currentLocationIndex / _locations.Count;
 		
 		//While we still have locations left,
 		//and after We can start increasing location
@@ -186,16 +186,16 @@ public class TrackLoading_Context : LoadingScreen_Context
 			{
 				//And if our load progress has passed our threshold
 				//or time threshold has passed,
-				if(loadProgress >= loadProgressThreshhold || deltaTime <= 0f)
+				if(loadProgress >= loadProgressThreshold || timeUntilNextLocation <= 0f)
 				{
 					//Show location,
 					_locations[currentLocationIndex].Show();
 					//Prepare to show next location
 					currentLocationIndex++;
 					//increase threshold
-					loadProgressThreshhold = (float)currentLocationIndex / _locations.Count;
+					loadProgressThreshold = (float)currentLocationIndex / _locations.Count;
 					//and reset our timer
-					deltaTime = MaxTimeBetweenLocations;
+					timeUntilNextLocation = MaxTimeBetweenLocations;
 					// Continue without yielding lets several ready locations show in the same
 					// frame.
 					continue;
@@ -203,7 +203,7 @@ public class TrackLoading_Context : LoadingScreen_Context
 			}
 			
 			//Update timers
-			deltaTime -= Time.deltaTime;
+			timeUntilNextLocation -= Time.deltaTime;
 			yield return null;
 		}
 	}
