@@ -73,7 +73,7 @@ public class MotdWidget : MonoBehaviour
 		// dependencies are ready; UpdateScreenWithMOTD returns early until then.
 		_dependencies = EB.UIUtils.GetUIDependencies(alignment);
 
-		// Additional depenedencies
+		// Additional dependencies
 		EB.UIUtils.WaitForUIDependencies(
 			EB.SafeAction.Wrap(this, OnUIDependenciesReady),
 			_dependencies);
@@ -322,10 +322,10 @@ public class MotdWidget : MonoBehaviour
 			mTextureLoading = false;
 			mUserClicked = false;
 
-			_titleLabel.text = String.Empty;
-			_messageTextLabel.text = System.String.Empty;
+			_titleLabel.text = string.Empty;
+			_messageTextLabel.text = string.Empty;
 			_callToActionButton.SetActive(false);
-			_callToActionLabel.text = System.String.Empty;
+			_callToActionLabel.text = string.Empty;
 
 			return;
 		}
@@ -354,7 +354,7 @@ public class MotdWidget : MonoBehaviour
 			return;
 		}
 
-		mTextureLoadedTime = System.DateTime.Now;
+		mTextureLoadedTime = DateTime.Now;
 
 		if (_fadeOutTransition != null && _fadeInTransition != null)
 		{
